@@ -31,6 +31,10 @@ public class AdsController : MonoBehaviour
 
         // The simulator is marked as a test device, so requests from it get test ads.
         bannerView.LoadAd(request);
+        if (hideByDefault)
+        {
+            bannerView.Hide();
+        }
     }
 
     /// <summary>

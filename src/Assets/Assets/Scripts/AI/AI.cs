@@ -104,7 +104,7 @@ namespace Assets.Assets.Scripts.AI
 			var children = board.GetChildren(maximizingPlayer ? 1 : -1);
 			foreach (var move in children)
 			{
-				var score = AlphabetaScore(move.Board, m_depth, Int32.MinValue, Int32.MaxValue, maximizingPlayer);
+				var score = AlphabetaScore(move.Board, m_depth, Int32.MinValue, Int32.MaxValue, !maximizingPlayer);
 				int index;
 				if (maximizingPlayer)
 				{
