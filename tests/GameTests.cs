@@ -126,13 +126,14 @@ public class GameTests : IDisposable
         At(1, 1).OnClick();
         At(6, 6).OnClick();
         var board = Example.Draw();
+        var owners = Map.instance.cells.Cast<Cell>().Select(cell => cell.owner).ToList();
         Assert.Contains("AI's turn", board);
         Assert.DoesNotContain("b", board);
         Engine.Run(1.5);
         Assert.Contains("b", Example.Draw());
         Assert.DoesNotContain("Player2Move", Output);
         Engine.Run(1);
-        Assert.NotEqual(board.Replace("AI's", "Player 1's"), Example.Draw());
+        Assert.NotEqual(owners, Map.instance.cells.Cast<Cell>().Select(cell => cell.owner));
         Assert.Contains("Player 1's turn", Example.Draw());
         Assert.Contains("Sound Player2Move", Output);
     }
