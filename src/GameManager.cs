@@ -245,6 +245,13 @@ public class GameManager : MonoBehaviour
             yield return new WaitForSeconds(1);
         }
 
+        // With no legal move the AI passes, and the turn goes back.
+        if (nextMove == null)
+        {
+            MoveToNextPlayer();
+            yield break;
+        }
+
         // Move coordinates index Map.cells directly, since ToArray keeps the same [x, y] layout.
         Cell sourceCell = Map.instance.cells[(int)nextMove.From.x, (int)nextMove.From.y];
         SelectCellImpl(sourceCell);

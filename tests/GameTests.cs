@@ -136,6 +136,16 @@ public class GameTests : IDisposable
         Assert.NotEqual(owners, Map.instance.cells.Cast<Cell>().Select(cell => cell.owner));
         Assert.Contains("Player 1's turn", Example.Draw());
         Assert.Contains("Sound Player2Move", Output);
+        // Blue with no empty cell within 2 passes, and the turn comes back.
+        foreach (var cell in Map.instance.cells)
+        {
+            cell.owner = Math.Max(cell.Location.x, cell.Location.y) >= 4 ? 0 : int.MaxValue;
+        }
+        At(6, 6).owner = 1;
+        At(0, 4).OnClick();
+        At(0, 3).OnClick();
+        Assert.Contains("AI's turn", Example.Draw());
+        Assert.Contains("Player 1's turn", Run("wait 0"));
     }
 
     [Fact]
@@ -272,6 +282,13 @@ public class GameTests : IDisposable
         cells[3, 4] = 1;
         var move = new ABPruning(1, 1).RandomTop(cells);
         Assert.DoesNotContain(move.Board.GetChildren(1), answer => !answer.Board.Cells.Cast<int>().Contains(-1));
+        // More moves than it keeps: the jump next to red looks good alone, but red takes it back.
+        cells = new int[5, 5];
+        cells[0, 0] = 1;
+        cells[0, 4] = -1;
+        cells[1, 4] = -1;
+        move = new ABPruning(1, 1).RandomTop(cells);
+        Assert.All(move.Board.GetChildren(1), answer => Assert.True(answer.Board.Score < 0));
     }
 
     [Fact]

@@ -105,18 +105,19 @@ namespace Assets.Assets.Scripts.AI
 			foreach (var move in children)
 			{
 				var score = AlphabetaScore(move.Board, m_depth, Int32.MinValue, Int32.MaxValue, !maximizingPlayer);
+				move.Score = score;
 				int index;
 				if (maximizingPlayer)
 				{
 					// Empty slots fill first. Once all are full, the kept move with the lowest
-					// board Score is the one that may be replaced.
+					// search score is the one that may be replaced.
 					index = this.GetLowest(results);
 
 					if (results[index] == null)
 					{
 						results[index] = move;
 					}
-					else if (results[index].Board.Score < score)
+					else if (results[index].Score < score)
 					{
 						Pool.Return(results[index].Board.Cells);
 						results[index] = move;
@@ -130,7 +131,7 @@ namespace Assets.Assets.Scripts.AI
 					{
 						results[index] = move;
 					}
-					else if (results[index].Board.Score > score)
+					else if (results[index].Score > score)
 					{
 						Pool.Return(results[index].Board.Cells);
 						results[index] = move;
@@ -158,7 +159,7 @@ namespace Assets.Assets.Scripts.AI
 		}
 
 		/// <summary>
-		/// Returns the first null slot, or else the index of the smallest Score.
+		/// Returns the first null slot, or else the index of the smallest search score.
 		/// </summary>
 		int GetLowest(Move[] results)
 		{
@@ -171,9 +172,9 @@ namespace Assets.Assets.Scripts.AI
 					return i;
 				}
 
-				if (results[i].Board.Score < lowestScore)
+				if (results[i].Score < lowestScore)
 				{
-					lowestScore = results[i].Board.Score;
+					lowestScore = results[i].Score;
 					lowestIndex = i;
 				}
 			}
@@ -192,9 +193,9 @@ namespace Assets.Assets.Scripts.AI
 					return i;
 				}
 
-				if (results[i].Board.Score > highestScore)
+				if (results[i].Score > highestScore)
 				{
-					highestScore = results[i].Board.Score;
+					highestScore = results[i].Score;
 					highestIndex = i;
 				}
 			}
@@ -366,6 +367,7 @@ namespace Assets.Assets.Scripts.AI
 	public class Move
 	{
 		internal Board Board;
+		internal int Score;
 		public Vector2 From;
 		public Vector2 To;
 	}
