@@ -282,7 +282,7 @@ public class GameTests : IDisposable
         cells[3, 4] = 1;
         var move = new ABPruning(1, 1).RandomTop(cells);
         Assert.DoesNotContain(move.Board.GetChildren(1), answer => !answer.Board.Cells.Cast<int>().Contains(-1));
-        // More moves than it keeps: the jump next to red looks good alone, but red takes it back.
+        // More moves than it keeps: the first, a jump within red's reach, looks good alone, but red takes it back.
         cells = new int[5, 5];
         cells[0, 0] = 1;
         cells[0, 4] = -1;
