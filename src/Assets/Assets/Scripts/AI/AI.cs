@@ -332,11 +332,11 @@ namespace Assets.Assets.Scripts.AI
 				{
 					if (cell < 0)
 					{
-						meCount++;
+						opponentCount++;
 					}
 					else if (cell > 0)
 					{
-						opponentCount++;
+						meCount++;
 					}
 					else
 					{
