@@ -63,7 +63,6 @@ public class Map : MonoBehaviour
         // cell.
         var isLandscape = Screen.width > Screen.height;
         var maxSize = isLandscape ? m_transform.rect.height : m_transform.rect.width;
-        var scaleFactor = isLandscape ? m_transform.rect.height / Screen.height : m_transform.rect.width / Screen.width;
 
         var size = maxSize / m_boardSize;
         m_gridLayout.cellSize = new Vector2(size, size);
